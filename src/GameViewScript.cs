@@ -277,7 +277,9 @@ public class GameViewScript : MonoBehaviour
         currentGameCoins = 0;
 
         // The first play uses the localized tutorial word as its letters and keeps the clock
-        // stopped. ParseConfig runs only on the normal path.
+        // stopped. ParseConfig runs on both paths: the tutorial's word complete and next round
+        // read the objectives too.
+        ParseConfig();
         if (!GameManager.Instance.IsTutorialPlayed())
         {
             _isPlayingTutorial = true;
@@ -288,7 +290,6 @@ public class GameViewScript : MonoBehaviour
         }
         else
         {
-            ParseConfig();
             ResetLetters();
             _timerIsRunning = true;
             // Banner display is requested through CallbackInvoker instead of being called directly
