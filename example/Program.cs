@@ -9,22 +9,21 @@ using UnityEngine.UI;
 /// <summary>
 /// The start: builds the scene, runs its frames and turns typed lines into taps, then prints what
 /// the screen shows. Lines: a letter taps the first free tile with that letter; "ok" taps validate;
-/// "escape" presses the back key; "wait N" runs frames for N seconds; "Class.Method [argument]" calls
+/// "escape" presses the back key; "wait N" runs frames for N seconds; "Class.Method [arguments]" calls
 /// that public method on the scene's component of that class, as a button's OnClick does.
 /// </summary>
 public static class Program
 {
-    static Scene _scene;
     static int _urlsShown;
 
     public static void Main()
     {
         string dataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "word-game");
-        _scene = Scene.Build(dataPath);
+        var scene = Scene.Build(dataPath);
         // The first frame starts the game, the second one shows its view.
         Host.Frame();
         Host.Frame();
-        Print();
+        Print(scene);
         string line;
         while (!Application.QuitRequested && (line = Console.ReadLine()) != null)
         {
@@ -34,47 +33,50 @@ public static class Program
             Console.WriteLine("> " + line);
             try
             {
-                Do(line);
+                Do(scene, line);
             }
             catch (Exception e)
             {
-                Console.WriteLine("error: " + e);
+                Console.WriteLine("error: " + (e.InnerException ?? e).Message);
             }
             Host.Frame();
-            Print();
+            Print(scene);
         }
     }
 
-    static void Do(string line)
+    /// <summary>
+    /// What a typed line does; the next frame shows it.
+    /// </summary>
+    public static void Do(Scene scene, string line)
     {
-        string[] words = line.Split(new[] { ' ' }, 2);
+        string[] words = line.Split(' ');
         if (line.Length == 1 && char.IsLetter(line[0]))
         {
             char letter = char.ToUpperInvariant(line[0]);
-            var tile = _scene.View._letterButtons.FirstOrDefault(t => t.Letter == letter && !t.Paw);
+            var tile = scene.View._letterButtons.FirstOrDefault(t => t.Letter == letter && !t.Paw);
             if (tile == null)
                 Console.WriteLine("no free tile with " + letter);
             else
                 tile.GetComponent<Button>().Click();
         }
         else if (line == "ok")
-            _scene.View._validButton.GetComponent<Button>().Click();
+            scene.View._validButton.GetComponent<Button>().Click();
         else if (line == "escape")
             Host.PressKey(KeyCode.Escape);
-        else if (words[0] == "wait" && words.Length == 2)
+        else if (words[0] == "wait")
             Scene.Run(double.Parse(words[1]));
         else if (words[0].Contains('.'))
-            Call(words[0].Split('.')[0], words[0].Split('.')[1], words.Length == 2 ? words[1] : null);
+            Call(words[0].Split('.')[0], words[0].Split('.')[1], words.Skip(1).ToArray());
         else
             Console.WriteLine("unknown: " + line);
     }
 
-    static void Call(string className, string methodName, string argument)
+    static void Call(string className, string methodName, string[] typed)
     {
         var target = Host.All.First(b => b.GetType().Name == className);
-        var method = target.GetType().GetMethods().First(m => m.Name == methodName && m.GetParameters().Length >= (argument == null ? 0 : 1));
+        var method = target.GetType().GetMethods().First(m => m.Name == methodName && m.GetParameters().Length >= typed.Length);
         var arguments = method.GetParameters().Select((p, i) =>
-            i == 0 && argument != null ? Convert.ChangeType(argument, p.ParameterType)
+            i < typed.Length ? Convert.ChangeType(typed[i], p.ParameterType)
             : typeof(Delegate).IsAssignableFrom(p.ParameterType) ? Printing(p.ParameterType, p.Name)
             : p.HasDefaultValue ? p.DefaultValue : null).ToArray();
         method.Invoke(target, arguments);
@@ -94,9 +96,9 @@ public static class Program
         Console.WriteLine(name + "(" + string.Join(", ", values) + ")");
     }
 
-    static void Print()
+    static void Print(Scene scene)
     {
-        var view = _scene.View;
+        var view = scene.View;
         if (view.gameObject.activeInHierarchy && view.BottomPanel.activeSelf)
         {
             Console.WriteLine("tiles: " + string.Join(" ", view._letterButtons.Select(t => t.Letter + t.PointsText.text + (t.Paw ? "*" : "") + (t.Coin ? "$" : ""))));
@@ -105,8 +107,8 @@ public static class Program
         Console.WriteLine("score: " + Plain(view._scoreText.text) + "  time: " + view._timerText.text + "  coins: " + HyperCubeSaveManager.Instance.GameSaveContainer.Coins);
         foreach (var shown in new[] { view.InvalidWordIndicator, view.NotEnoughPointsIndicator, view.TutoHandler.gameObject, view._countDown.gameObject,
             view._pausePopup, view.Continuepopup.gameObject, view.CancelContinuePopup.gameObject, view._scoreCardScript.gameObject,
-            _scene.Canvas.MessagePopup, _scene.Canvas.CrossPromoPopup, _scene.Canvas.RatingPopup, _scene.Canvas.UpdatePopup,
-            _scene.Canvas.FeedbackPopup, _scene.Canvas.ExitgamePopup, _scene.Canvas.ReqNotificationsPopup, _scene.Canvas.LoadingAnim }.Where(o => o.activeInHierarchy))
+            scene.Canvas.MessagePopup, scene.Canvas.CrossPromoPopup, scene.Canvas.RatingPopup, scene.Canvas.UpdatePopup,
+            scene.Canvas.FeedbackPopup, scene.Canvas.ExitgamePopup, scene.Canvas.ReqNotificationsPopup, scene.Canvas.LoadingAnim }.Where(o => o.activeInHierarchy))
             Console.WriteLine("shown: " + shown.name + Describe(shown.transform));
         foreach (var url in Application.OpenedUrls.Skip(_urlsShown))
             Console.WriteLine("opened: " + url);

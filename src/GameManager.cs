@@ -85,9 +85,13 @@ public class GameManager : MonoBehaviour
         GameView._scoreCardScript.gameObject.SetActive(true);
     }
 
+    /// <summary>
+    /// One more completed game in the save, sent again since the score card has sent it already.
+    /// </summary>
     public void TrackPlayerCompletedGames()
     {
         Save.CompletedGames++;
+        HyperCubePlatform.Instance.SaveGame(false);
     }
 
     public bool AreAdsDisabled()

@@ -13,6 +13,8 @@ public class TransitionToResumeController : MonoBehaviour
     public void StartCountDown()
     {
         _startTime = Time.time;
+        // The count-down takes the pause popup's place.
+        GameView._pausePopup.SetActive(false);
         GameView._countDown.text = Seconds.ToString();
         GameView._countDown.gameObject.SetActive(true);
     }

@@ -94,6 +94,7 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
+        public new string name { get { return gameObject.name; } set { gameObject.name = value; } }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
     }
 
