@@ -17,6 +17,7 @@ namespace HypercubeCommon.Shared
     }
 }
 
+// HCBaseOffer imports this namespace too; none of the code it uses belongs there yet.
 namespace Hypercube.Shared
 {
 }
