@@ -67,6 +67,9 @@ namespace UnityEngine
 
         internal void Add(Component component)
         {
+            // A component joins its object unstarted and not yet enabled, a copy made by Instantiate too.
+            if (component is Behaviour joining)
+                joining.Started = joining.Live = false;
             Components.Add(component);
             if (component is MonoBehaviour behaviour)
                 Host.Behaviours.Add(behaviour);
@@ -100,8 +103,8 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        bool _enabled = true, _live;
-        internal bool Started;
+        bool _enabled = true;
+        internal bool Started, Live;
 
         public bool enabled
         {
@@ -109,14 +112,14 @@ namespace UnityEngine
             set { _enabled = value; Refresh(); }
         }
 
-        public bool isActiveAndEnabled => _live;
+        public bool isActiveAndEnabled => Live;
 
         internal void Refresh()
         {
             bool live = _enabled && gameObject.activeInHierarchy;
-            if (live == _live)
+            if (live == Live)
                 return;
-            _live = live;
+            Live = live;
             Host.Call(this, live ? "OnEnable" : "OnDisable");
         }
     }
