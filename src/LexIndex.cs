@@ -14,6 +14,7 @@ namespace Alphanalyze
         private readonly List<string> _wordList = new List<string>();
         private readonly Dictionary<char, int> _letterCounts = new Dictionary<char, int>();
         private int _letterTotal;
+        private int _commonestCount;
 
         /// <summary>
         /// Reads a word list resource: one uppercase word a line.
@@ -31,6 +32,7 @@ namespace Alphanalyze
                     int count;
                     _letterCounts.TryGetValue(c, out count);
                     _letterCounts[c] = count + 1;
+                    _commonestCount = Math.Max(_commonestCount, count + 1);
                     _letterTotal++;
                 }
             }
@@ -66,7 +68,7 @@ namespace Alphanalyze
             _letterCounts.TryGetValue(char.ToUpperInvariant(c), out count);
             if (count == 0)
                 return 10;
-            return Math.Min(10, (int)Math.Round((double)_letterCounts.Values.Max() / count));
+            return Math.Min(10, (int)Math.Round((double)_commonestCount / count));
         }
 
         /// <summary>
