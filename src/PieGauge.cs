@@ -157,6 +157,13 @@ public class PieGauge : MonoBehaviour
 		// Leave an empty mesh so a disabled gauge draws nothing.
 		Clear();
 	}
+
+	private void OnDestroy()
+	{
+		// The mesh is made here, so it is freed here too.
+		if (_mesh != null)
+			Destroy(_mesh);
+	}
 	public void Clear()
 	{
 		if (_mesh == null)
@@ -171,6 +178,9 @@ public class PieGauge : MonoBehaviour
 		_mesh.SetUVs(0, uvs);
 		_mesh.SetTriangles(triangles, 0);
 
+		// Disabled before Start (e.g. deactivated in the frame it was made): assign renderer here.
+		if (_renderer == null)
+			_renderer = GetComponent<CanvasRenderer>();
 		_renderer.SetMesh(_mesh);
 		_renderer.SetMaterial(Material, 0);
 		_renderer.SetTexture(Texture);

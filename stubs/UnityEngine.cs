@@ -15,6 +15,9 @@ namespace UnityEngine
     {
         public string name;
 
+        // Only meshes are destroyed by the scripts; here they hold no native memory to free.
+        public static void Destroy(Object obj) { }
+
         public static GameObject Instantiate(GameObject original, Transform parent, bool instantiateInWorldSpace)
         {
             var copy = new GameObject(original.name + "(Clone)", original.transform is RectTransform ? new[] { typeof(RectTransform) } : new Type[0]);

@@ -107,6 +107,13 @@ public class CoreTests
         Assert.Equal(512, gauge.GetComponent<CanvasRenderer>().texture.width);
         gauge.Clear();
         Assert.Empty(mesh.triangles);
+
+        // Deactivated in the frame it is made, before Start: it clears, then draws once active again.
+        var hidden = new GameObject("Hidden", typeof(RectTransform)).AddComponent<PieGauge>();
+        hidden.gameObject.SetActive(false);
+        hidden.gameObject.SetActive(true);
+        Host.Frame();
+        Assert.Equal(3 * 16, hidden.GetComponent<CanvasRenderer>().mesh.triangles.Length);
     }
 
     [Fact]
