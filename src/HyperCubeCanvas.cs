@@ -34,6 +34,7 @@ public class HyperCubeCanvas : MonoBehaviour
 
 	Texture2D _crossPromoTexture;
 	string _crossPromoUrl;
+	string _crossPromoImageUrl;
 	HyperCubePlatform.AdDisplayCallback _crossPromoCallback;
 	HyperCubePlatform.RewardedVideoCallback _ratingCallback;
 	CallbackInvoker.EventCallback _requestNotifCallback;
@@ -92,14 +93,16 @@ public class HyperCubeCanvas : MonoBehaviour
 		if(string.IsNullOrEmpty(imageUrl) || string.IsNullOrEmpty(imageUrl.Trim()))
 		{
 			_crossPromoUrl = null;
+			_crossPromoImageUrl = null;
 			_crossPromoTexture = null;
 			_crossPromoCallback = null;
 		}
-		else if(imageUrl != _crossPromoUrl || _crossPromoUrl != linkUrl)
+		else if(imageUrl != _crossPromoImageUrl || _crossPromoUrl != linkUrl)
 		{
 			// The texture and callback are cleared before the new request, so
 			// IsCrossPromoAvailible stays false until ContentRecievedDelegate delivers the image.
 			_crossPromoUrl = linkUrl;
+			_crossPromoImageUrl = imageUrl;
 			_crossPromoTexture = null;
 			_crossPromoCallback = null;
 			ImageManager.Instance.GetTexture(imageUrl.Replace("(LANG)", LocalizationManager.Instance.LanguageCodeSuffix), ContentRecievedDelegate, false);
