@@ -80,7 +80,7 @@ public class GameManager : MonoBehaviour
     public void ShowScoreCard(bool exitFromPause)
     {
         if (!exitFromPause && CurrentGameScore > Save.HighScore)
-            Save.HighScore = (int)(long)CurrentGameScore;
+            Save.HighScore = (int)CurrentGameScore;
         HyperCubePlatform.Instance.SaveGame(false);
         GameView._scoreCardScript.gameObject.SetActive(true);
     }

@@ -214,7 +214,7 @@ public class GameViewScript : MonoBehaviour
     public void SetTimeRef()
     {
         // Falls back to 60 s when no config has been loaded yet.
-        _timeRef = _conf == null ? 60f : (float)_conf.InitialGameTime;
+        _timeRef = _conf == null ? 60f : _conf.InitialGameTime;
     }
 
     public void LoadDictionary()
@@ -229,10 +229,10 @@ public class GameViewScript : MonoBehaviour
     {
         get
         {
-            // DateTime ticks are 100 ns each, so dividing by 10,000,000 gives seconds as a double.
+            // DateTime ticks are 100 ns each, so dividing by TicksPerSecond gives seconds as a double.
             // This is wall-clock time rather than Time.time, so any gap between two frames while
             // the timer runs is subtracted in full.
-            return DateTime.Now.Ticks / 10000000.0;
+            return DateTime.Now.Ticks / (double)TimeSpan.TicksPerSecond;
         }
     }
     
@@ -300,8 +300,8 @@ public class GameViewScript : MonoBehaviour
 
     private void UpdatePoints()
     {
-        string cat_points = LocalizationManager.Instance.Localize("points_format_abbrev").Trim();
-        _scoreText.text = GameManager.Instance.CurrentGameScore.ToString() + "<size=30> " + cat_points +"</size>";
+        string pointsAbbrev = LocalizationManager.Instance.Localize("points_format_abbrev").Trim();
+        _scoreText.text = GameManager.Instance.CurrentGameScore.ToString() + "<size=30> " + pointsAbbrev +"</size>";
     }
 
     private void SetTutorialHandPosition()
@@ -313,21 +313,21 @@ public class GameViewScript : MonoBehaviour
             // Strips the letters already typed from the tutorial word, so the hand points at the
             // next one. Example: word "CAT" with "C" typed leaves "AT", so 'A' is next. An empty
             // typed string matches at 0 and removes nothing.
-            string buggerAll = string.Empty;
+            string typedLetters = string.Empty;
             
             foreach (var obj in _wordButtons)
             {
-                buggerAll += obj.Letter;
+                typedLetters += obj.Letter;
             }
-            int index = shortTuto.IndexOf(buggerAll);
-            shortTuto = index < 0 ? shortTuto : shortTuto.Remove(index, buggerAll.Length);
+            int index = shortTuto.IndexOf(typedLetters);
+            shortTuto = index < 0 ? shortTuto : shortTuto.Remove(index, typedLetters.Length);
 
 
             // Assumes exactly 15 letter buttons. Only the first unused button holding the next
             // letter stays clickable and all others are disabled.
             for (int i = 0; i < 15; i++)
             {
-                if (!hasFoundALetter && !string.IsNullOrEmpty(shortTuto) && shortTuto.Length > 0 && _letterButtons[i].Letter == shortTuto[0]
+                if (!hasFoundALetter && !string.IsNullOrEmpty(shortTuto) && _letterButtons[i].Letter == shortTuto[0]
                     && !_letterButtons[i].Paw)
                 {
                     hasFoundALetter = true;
@@ -445,9 +445,9 @@ public class GameViewScript : MonoBehaviour
         // entries are used.
         while (allLetters == null || allLetters.Length < 15)
         {
-            char w = _dictionary.RandomLetter();
-            if (string.IsNullOrEmpty(initialLetters) || initialLetters.IndexOf(w) == -1)
-                allLetters += w;
+            char letter = _dictionary.RandomLetter();
+            if (string.IsNullOrEmpty(initialLetters) || initialLetters.IndexOf(letter) == -1)
+                allLetters += letter;
         }
 
         char[] totalLetters = allLetters.ToCharArray();
@@ -455,10 +455,10 @@ public class GameViewScript : MonoBehaviour
         // Swap-based shuffle of the pool before it is dealt to the buttons.
         for (int i = 0; i < totalLetters.Length; ++i)
         {
-            int ridx = UnityEngine.Random.Range(0, totalLetters.Length - 1);
-            char R = totalLetters[ridx];
-            totalLetters[ridx] = totalLetters[i];
-            totalLetters[i] = R;
+            int randomIndex = UnityEngine.Random.Range(0, totalLetters.Length - 1);
+            char swapped = totalLetters[randomIndex];
+            totalLetters[randomIndex] = totalLetters[i];
+            totalLetters[i] = swapped;
         }
 
         int count = 0;
@@ -502,7 +502,7 @@ public class GameViewScript : MonoBehaviour
             // The tutorial objective is the sum of all the word's letter scores, so typing the
             // full word reaches it exactly.
             _objective = 0;
-            foreach (char c in initialLetters.ToCharArray())
+            foreach (char c in initialLetters)
                 _objective = _objective + _dictionary.LetterScore(c);
             _points = 0;
 
@@ -579,27 +579,26 @@ public class GameViewScript : MonoBehaviour
         _wordText.text = word;
         // Shrinks the word to fit its rect and never enlarges it. Example: 300 wide with a
         // preferred width of 400 gives a scale of 0.75.
-        float r = _wordText.rectTransform.rect.width / _wordText.preferredWidth;
-        if(r > 1f){
-			r = 1f;
+        float scale = _wordText.rectTransform.rect.width / _wordText.preferredWidth;
+        if(scale > 1f){
+			scale = 1f;
         }
-		Vector3 vec = Vector3.one * r;
-        _wordText.rectTransform.localScale = vec;
+        _wordText.rectTransform.localScale = Vector3.one * scale;
 
         _points = points;
         _pointsObjectiveText.text = _points.ToString() + "/" + (_objective).ToString();
         TutoHandler.TutoPtsObjectif.text = _points.ToString() + "/" + (_objective).ToString();
         // Fill of the points gauge, capped at 1. Example: 12 of 20 gives 0.6.
-        float w = ((float)_points / (float)_objective);
-        if (w > 1.0f)
-            w = 1.0f;
+        float fill = (float)_points / _objective;
+        if (fill > 1.0f)
+            fill = 1.0f;
 
-        if (w == 0)
+        if (fill == 0)
         {
             _pointsGauge.gameObject.SetActive(false);
         } else
         {
-            _pointsGauge.Value = w;
+            _pointsGauge.Value = fill;
             _pointsGauge.gameObject.SetActive(true);
         }
         
@@ -641,13 +640,13 @@ public class GameViewScript : MonoBehaviour
             // A coin pays only if its letter was used in the validated word.
             if (_letterButtons[i].Coin && _letterButtons[i].Paw)
             {
-                GameObject feedbackCoinBonus = (GameObject)Instantiate(CoinBonusPrefab,_letterButtons[i].transform,false);
+                GameObject feedbackCoinBonus = Instantiate(CoinBonusPrefab,_letterButtons[i].transform,false);
                 RectTransform feedbackCoinBonusTr = feedbackCoinBonus.transform as RectTransform;
                 feedbackCoinBonusTr.localScale = new Vector3(0.5f,0.5f,1f);
-                feedbackCoinBonusTr.anchoredPosition = Vector2.zero + new Vector2(0, 50);
+                feedbackCoinBonusTr.anchoredPosition = new Vector2(0, 50);
                 // Reparented two levels up with world position kept, so the effect stays on screen
                 // at the same place without being a child of the button.
-                feedbackCoinBonusTr.SetParent(_letterButtons[i].transform.parent.transform.parent, true);
+                feedbackCoinBonusTr.SetParent(_letterButtons[i].transform.parent.parent, true);
                 feedbackCoinBonus.SetActive(true);
 
                 GameManager.Instance.AddCurrency(1);
@@ -662,10 +661,10 @@ public class GameViewScript : MonoBehaviour
 
         SoundsManager.Instance.PlayValidSound();
         GameManager.Instance.CurrentGameScore = GameManager.Instance.CurrentGameScore + _points;
-        HyperCubePlatform.Instance.ReportAchievementSignal("gameScore", (int)(long)GameManager.Instance.CurrentGameScore, true);
+        HyperCubePlatform.Instance.ReportAchievementSignal("gameScore", (int)GameManager.Instance.CurrentGameScore, true);
 
-        int former_high_score = GameManager.Instance.GetHighScore(false);
-        if (GameManager.Instance.CurrentGameScore > former_high_score)
+        int formerHighScore = GameManager.Instance.GetHighScore(false);
+        if (GameManager.Instance.CurrentGameScore > formerHighScore)
         {
             _newHighScore = true;
         }
@@ -677,7 +676,7 @@ public class GameViewScript : MonoBehaviour
 
         // The high-score message appears only when the score is exactly one above a previous best
         // greater than 3.
-        if (former_high_score > 3 && GameManager.Instance.CurrentGameScore == former_high_score + 1)
+        if (formerHighScore > 3 && GameManager.Instance.CurrentGameScore == formerHighScore + 1)
         {
             MessageText.text = LocalizationManager.Instance.Localize("scorecard_highscore");
             _pointsGauge.gameObject.SetActive(false);
@@ -725,8 +724,8 @@ public class GameViewScript : MonoBehaviour
     public void NextRound()
     {
         // Achievement
-        string IncantationWord = LocalizationManager.Instance.Localize("cat_achievement_word").Trim().ToLower();
-        if (_wordText.text.Trim().ToLower() == IncantationWord)
+        string achievementWord = LocalizationManager.Instance.Localize("cat_achievement_word").Trim().ToLower();
+        if (_wordText.text.Trim().ToLower() == achievementWord)
             HyperCubePlatform.Instance.ReportAchievementSignal("catWord", 1);
 
         // record last word
@@ -740,7 +739,7 @@ public class GameViewScript : MonoBehaviour
         // Incremented before ResetLetters, which picks the objective from _round.
         _round = _round + 1;
         ResetLetters();
-        _remainingTime += (float)_conf.WordBonusTime;   // does not update the timer gauge (only updated in Update())
+        _remainingTime += _conf.WordBonusTime;   // does not update the timer gauge (only updated in Update())
     }
 
     public void EraseLetter()
@@ -932,7 +931,7 @@ public class GameViewScript : MonoBehaviour
             AnalyticsManager.Instance.TrackDesign("NewHighScore", GameManager.Instance.CurrentGameScore.Value,
                 new Dictionary<string, object>() { { "lang", LocalizationManager.Instance.LanguageCodeSuffix } });
         }
-        _scoreCardScript.Init((int)(long)GameManager.Instance.CurrentGameScore, _newHighScore, LastWords);
+        _scoreCardScript.Init((int)GameManager.Instance.CurrentGameScore, _newHighScore, LastWords);
         _onPause = false;
     }
 
@@ -968,9 +967,9 @@ public class GameViewScript : MonoBehaviour
 
         ShowPauseButton();
     }
-    public void SetAnimationTrigger(string tiggerID)
+    public void SetAnimationTrigger(string triggerID)
     {
-        GetComponent<Animator>().SetTrigger(tiggerID);
+        GetComponent<Animator>().SetTrigger(triggerID);
     }
 
     public void AnimTransitionToResume(bool continueFromPause = false)
@@ -982,7 +981,7 @@ public class GameViewScript : MonoBehaviour
             _cat.CatScript.Crying = false;
             _cat.CatScript.Cheer();
             // A continue replaces the remaining time with ContinueTime rather than adding to it.
-            _remainingTime = (float)_conf.ContinueTime;
+            _remainingTime = _conf.ContinueTime;
             if (_conf.ResetOnResume) {
                 _wordText.text = string.Empty;
                 ResetLetters();
