@@ -237,16 +237,15 @@ public class HyperCubeCanvas : MonoBehaviour
 		Sprite sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0, 0));
 		CrossPromoImage.sprite = sprite;
 		// compute height
-		float crossPromoHeight = 690f * ((float)tex.height/(float)tex.width);
+		float crossPromoHeight = 690f * ((float)tex.height/tex.width);
 		// move the popup according to the right frame size
-		RectTransform parentR = this.CrossPromoPopup.transform.parent as RectTransform;
 		// The popup is sized by its offsets from its anchors, so it is 690 wide and keeps the
 		// texture's aspect ratio. For a 1024x512 image the height is 345 and the offsets are
 		// ±(345, 172.5).
 		Vector2 size = new Vector2(345f,crossPromoHeight * 0.5f);
-		RectTransform _crossPromoPopup = this.CrossPromoPopup.transform as RectTransform;
-		_crossPromoPopup.offsetMin = -size;
-		_crossPromoPopup.offsetMax = size;
+		RectTransform popupTransform = CrossPromoPopup.transform as RectTransform;
+		popupTransform.offsetMin = -size;
+		popupTransform.offsetMax = size;
 		// display popup
 		CrossPromoPopup.SetActive(true);
 		return true;
@@ -254,8 +253,8 @@ public class HyperCubeCanvas : MonoBehaviour
 		
 	public bool DisplayRatingPopup(HyperCubePlatform.RewardedVideoCallback adClosedCallback)
 	{
-		LocalRegistry _localRegistry = LocalRegistryManager.GetLocalRegistry();
-		if(!string.IsNullOrEmpty(_localRegistry.Config.RatingUrl))
+		LocalRegistry localRegistry = LocalRegistryManager.GetLocalRegistry();
+		if(!string.IsNullOrEmpty(localRegistry.Config.RatingUrl))
 		{
 			for(int i = 0 ; i < 5 ; ++i)
 			{
@@ -278,9 +277,9 @@ public class HyperCubeCanvas : MonoBehaviour
 
 	public void OnRatingPopupRateClicked(int rating)
 	{
-		LocalRegistry _localRegistry = LocalRegistryManager.GetLocalRegistry();
+		LocalRegistry localRegistry = LocalRegistryManager.GetLocalRegistry();
 		// The rated version is saved as soon as any star is tapped, before any reward is decided.
-		_localRegistry.LastRatedVersion = _localRegistry.LastPlayedVersion;
+		localRegistry.LastRatedVersion = localRegistry.LastPlayedVersion;
 		LocalRegistryManager.SaveLocalRegistry();
 		for(int i = 0 ; i < 5 ; ++i)
 		{
@@ -297,7 +296,7 @@ public class HyperCubeCanvas : MonoBehaviour
 		// Invoke looks the method up by its string name, so renaming either handler breaks this
 		// without a compile error. The 1 second delay leaves the lit stars on screen, and the
 		// buttons were disabled above so no second rating or close can happen during it.
-		if(rating >= _localRegistry.Config.MinRatingForReview)
+		if(rating >= localRegistry.Config.MinRatingForReview)
 			Invoke("OnRatingPopupRateFollowLink",1f);
 		else
 			Invoke("OnRatingPopupRateNoFollow",1f);
@@ -325,9 +324,9 @@ public class HyperCubeCanvas : MonoBehaviour
 			HyperCubeSaveManager.Instance.GameSaveContainer.LastRatedVersion = HyperCubeSettings.Instance.GameVersion;
 			HyperCubePlatform.Instance.SaveGame(false);
 		}
-		LocalRegistry _localRegistry = LocalRegistryManager.GetLocalRegistry();
-		if(followLink && !string.IsNullOrEmpty(_localRegistry.Config.RatingUrl))
-			Application.OpenURL(_localRegistry.Config.RatingUrl);
+		LocalRegistry localRegistry = LocalRegistryManager.GetLocalRegistry();
+		if(followLink && !string.IsNullOrEmpty(localRegistry.Config.RatingUrl))
+			Application.OpenURL(localRegistry.Config.RatingUrl);
 		RatingPopup.SetActive(false);
 		// A low rating that still earns the reward shows the feedback popup first. The rating
 		// callback then waits for OnFeedbackOfRatingClosed, and the black screen stays up until
@@ -408,13 +407,13 @@ public class HyperCubeCanvas : MonoBehaviour
 		BlackScreen.SetActive(false);
 	}
 
-	public void ShowMessagePopup(string messageLocKey, CallbackInvoker.EventCallback closeCallback = null, bool useActionButton = false, CallbackInvoker.EventCallback actionbCallback = null, string actionButtonTextLocKey = "ok_button")
+	public void ShowMessagePopup(string messageLocKey, CallbackInvoker.EventCallback closeCallback = null, bool useActionButton = false, CallbackInvoker.EventCallback actionCallback = null, string actionButtonTextLocKey = "ok_button")
 	{
-		_messagePopUpActionButtonCB = actionbCallback;
+		_messagePopUpActionButtonCB = actionCallback;
 		_messagePopUpCloseCB = closeCallback;
 		MessagePopUpText.text = LocalizationManager.Instance.Localize(messageLocKey);
 		// The action button appears only when both the flag and a callback are given.
-		if(actionbCallback != null && useActionButton)
+		if(actionCallback != null && useActionButton)
 		{
 			MessagePopupOkButton.sprite = RedButtonSprite;
 			MessagePopUpActionButton.gameObject.SetActive(true);
