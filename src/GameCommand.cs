@@ -30,7 +30,6 @@ public class BackendInitializationResponseData {
     [JsonProperty("gameSave")]
     public HyperCubeGameSaveContainer GameSave;
 }
-#pragma warning restore 0649
 
 /// <summary>
 /// response and channel bind by field name; only config is renamed.

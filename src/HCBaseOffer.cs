@@ -18,7 +18,7 @@ public class HCBaseOffer
 	public SecureValue<string> Content = string.Empty;
 
 	[JsonProperty(PropertyName = "amount")]
-	public SecureValue<long> Amount = (SecureValue<long>)0L;
+	public SecureValue<long> Amount = 0L;
 
 	[JsonProperty(PropertyName = "isConsumable")]
 	public bool IsConsumable = true;
@@ -30,7 +30,7 @@ public class HCBaseOffer
 	public string IOSSKU = string.Empty;
 
 	[JsonProperty(PropertyName = "currencyCost")]
-	public SecureValue<long> CurrencyCost = (SecureValue<long>)0L;
+	public SecureValue<long> CurrencyCost = 0L;
 
 	/// <summary>
 	/// Counts as real-money only when both store codes are set; an offer with just one SKU is

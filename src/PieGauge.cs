@@ -60,7 +60,7 @@ public class PieGauge : MonoBehaviour
 		_mesh.Clear();
 
 		//calculate slice of pie
-		float slice = (float)(Mathf.PI / 8.0f);
+		float slice = Mathf.PI / 8.0f;
 		// Value 0–1 maps to 0–2π. For example, 0.25 gives π/2: the loop adds rim points at π/8,
 		// π/4 and 3π/8, then the closing step ends at π/2, four triangles in all.
 		float angleTo = (float)(Math.PI * 2.0f * _value);
@@ -72,7 +72,7 @@ public class PieGauge : MonoBehaviour
 		//assign first vertices that expresed the centroid of the pie (0, 0)
 		vertices.Add(new Vector3(0, 0));
 		//first uv that expresed the centroid of the pie
-		uvs.Add(new Vector3(0.5f, 0.5f));
+		uvs.Add(new Vector2(0.5f, 0.5f));
 
 		//find which vertices position have to be assigned
 		//add the first vertex of the sequence

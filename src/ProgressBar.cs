@@ -38,18 +38,18 @@ public class ProgressBar: MonoBehaviour
         // Value is a fraction of FullWidth; 0.5 with FullWidth 100 gives width 50.
         float width = FullWidth * _value;
         
-        Vector3 about = (transform as RectTransform).offsetMax;
-        about.x = (transform as RectTransform).offsetMin.x + width;
-        (transform as RectTransform).offsetMax = about;
+        Vector2 offsetMax = (transform as RectTransform).offsetMax;
+        offsetMax.x = (transform as RectTransform).offsetMin.x + width;
+        (transform as RectTransform).offsetMax = offsetMax;
         
         if (DentsTransform != null) {
             // Each dent spans 64 unscaled units: 100/(64*5) gives 0.3125, and the width of 320
             // scales back to 100.
             float scale = FullWidth / (64 * _numDents);
             DentsTransform.localScale = new Vector3(scale, 1, 1);
-            about = (DentsTransform as RectTransform).offsetMax;
-            about.x = (DentsTransform as RectTransform).offsetMin.x + FullWidth / scale;
-            (DentsTransform as RectTransform).offsetMax = about;
+            offsetMax = (DentsTransform as RectTransform).offsetMax;
+            offsetMax.x = (DentsTransform as RectTransform).offsetMin.x + FullWidth / scale;
+            (DentsTransform as RectTransform).offsetMax = offsetMax;
         }
     }
 
